@@ -124,7 +124,7 @@ namespace Telvovio.Int.Client
             string idSegmentu,
             GString ixsExt)
         {
-            return this.m_oAppLogic.IntGetVazba(idExterni, idSegmentu, ixsExt);
+            return this.m_oAppLogic.IntTryGetVazba(idExterni, idSegmentu, ixsExt);
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace Telvovio.Int.AppLogic
 			}
 			catch (PostgresException exc)
 			{
-				throw new GException(23200061, ThisAssembly, exc, exc.MessageText);
+				throw new GException(23200061, ThisAssembly, exc);
 			}
 		}
 
