@@ -37,3 +37,26 @@ CREATE TABLE IF NOT EXISTS int_pdp (
   nazev varchar(100) NOT NULL,
   cena numeric(15,2),
   dat_inv date);
+
+-- Databanking: pohyby na účtech, zůstatky a platební příkazy
+CREATE TABLE IF NOT EXISTS db_pohyb (
+  id varchar(40) PRIMARY KEY,
+  rok int, ico varchar(12), ucs varchar(10), uus varchar(10),
+  bu_vl varchar(30), sk_vl varchar(4),
+  datum date, castka numeric(15,2), vs varchar(10), protiucet varchar(40), text varchar(140));
+
+CREATE TABLE IF NOT EXISTS db_zustatek (
+  rc varchar(11), ico varchar(12), ucet varchar(30), sk varchar(4), datum date,
+  zustatek numeric(15,2),
+  PRIMARY KEY (rc, ico, ucet, sk, datum));
+
+-- zahranicni: false = tuzemský příkaz (ucet, banka), true = zahraniční (iban, bic); stav: pripraven, odeslan
+CREATE TABLE IF NOT EXISTS db_prikaz (
+  id serial PRIMARY KEY,
+  rok int, ico varchar(12), ucs varchar(10), uus varchar(10),
+  bu_vl varchar(30), sk_vl varchar(4),
+  zahranicni boolean NOT NULL DEFAULT false,
+  ucet varchar(30), banka varchar(4), iban varchar(34), bic varchar(11),
+  castka numeric(15,2), mena varchar(3) NOT NULL DEFAULT 'CZK', vs varchar(10),
+  stav varchar(10) NOT NULL DEFAULT 'pripraven',
+  id_pozadavku int);
