@@ -46,6 +46,7 @@ namespace Telvovio.Int.Tests
 
 			string token = GAutSupport.CallWs(StubsAddress + "/login", "jan", "b", "", "", "", "", "", "", "", "", "", "", "", 10, "Tls12");
 			Assert.StartsWith("jan:", token);
+			Assert.StartsWith("a<b>&c:", GAutSupport.CallWs(StubsAddress + "/login", "a<b>&c", "b", "", "", "", "", "", "", "", "", "", "", "", 10, ""));
 			Assert.NotEqual(token, GAutSupport.CallWs(StubsAddress + "/login", "jan", "b", "", "", "", "", "", "", "", "", "", "", "", 10, ""));
 			Assert.Equal(23200044, Assert.Throws<GException>(() => GAutSupport.CallWs("http://localhost:5099/login", "jan", "", "", "", "", "", "", "", "", "", "", "", "", 5, "")).Number);
 		}

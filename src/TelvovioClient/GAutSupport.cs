@@ -30,19 +30,19 @@ namespace Telvovio.Int.Client
                 ws.SecurityProtocol = securityProtocol.NotNullTrimmed();
 
                 ws.RequestData = "<Login xmlns='http://tempuri.org/'>" +
-                    "<in1>" + in1.NotNullTrimmed() + "</in1>" +
-                    "<in2>" + in2.NotNullTrimmed() + "</in2>" +
-                    "<in3>" + in3.NotNullTrimmed() + "</in3>" +
-                    "<in4>" + in4.NotNullTrimmed() + "</in4>" +
-                    "<in5>" + in5.NotNullTrimmed() + "</in5>" +
-                    "<in6>" + in6.NotNullTrimmed() + "</in6>" +
-                    "<in7>" + in7.NotNullTrimmed() + "</in7>" +
-                    "<in8>" + in8.NotNullTrimmed() + "</in8>" +
-                    "<in9>" + in9.NotNullTrimmed() + "</in9>" +
-                    "<in10>" + in10.NotNullTrimmed() + "</in10>" +
-                    "<in11>" + in11.NotNullTrimmed() + "</in11>" +
-                    "<in12>" + in12.NotNullTrimmed() + "</in12>" +
-                    "<in13>" + in13.NotNullTrimmed() + "</in13>" +
+                    "<in1>" + System.Security.SecurityElement.Escape(in1.NotNullTrimmed()) + "</in1>" +
+                    "<in2>" + System.Security.SecurityElement.Escape(in2.NotNullTrimmed()) + "</in2>" +
+                    "<in3>" + System.Security.SecurityElement.Escape(in3.NotNullTrimmed()) + "</in3>" +
+                    "<in4>" + System.Security.SecurityElement.Escape(in4.NotNullTrimmed()) + "</in4>" +
+                    "<in5>" + System.Security.SecurityElement.Escape(in5.NotNullTrimmed()) + "</in5>" +
+                    "<in6>" + System.Security.SecurityElement.Escape(in6.NotNullTrimmed()) + "</in6>" +
+                    "<in7>" + System.Security.SecurityElement.Escape(in7.NotNullTrimmed()) + "</in7>" +
+                    "<in8>" + System.Security.SecurityElement.Escape(in8.NotNullTrimmed()) + "</in8>" +
+                    "<in9>" + System.Security.SecurityElement.Escape(in9.NotNullTrimmed()) + "</in9>" +
+                    "<in10>" + System.Security.SecurityElement.Escape(in10.NotNullTrimmed()) + "</in10>" +
+                    "<in11>" + System.Security.SecurityElement.Escape(in11.NotNullTrimmed()) + "</in11>" +
+                    "<in12>" + System.Security.SecurityElement.Escape(in12.NotNullTrimmed()) + "</in12>" +
+                    "<in13>" + System.Security.SecurityElement.Escape(in13.NotNullTrimmed()) + "</in13>" +
                     "</Login>";
 
                 ws.CallWebMethod();
