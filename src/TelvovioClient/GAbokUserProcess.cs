@@ -190,7 +190,7 @@ namespace Telvovio.Int.Client
             if (licence == null || (licence = licence.Trim()) == String.Empty)
                 throw new GArgumentException(23200036, "licence");
 
-            if (datumPrihlaseni == null || GCommon.Parse((object)datumPrihlaseni, DateTime.MinValue) == DateTime.MinValue)
+            if (datumPrihlaseni == null || GCommon.Parse(datumPrihlaseni, DateTime.MinValue) == DateTime.MinValue)
                 throw new GArgumentException(23200037, "datumPrihlaseni");
 
             if (profile == null || (profile = profile.Trim()) == String.Empty)

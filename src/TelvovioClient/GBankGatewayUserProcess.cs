@@ -152,7 +152,7 @@ namespace Telvovio.Int.Client
             {
                 coProcess = GBankGatewayUserProcess.Initialize(faze, user, licence, logPorCislo, datumPrihlaseni, profile, loginDb, passwordDb);
 
-                CSASBankAuthorizationWinApplication coCsasApp = new CSASBankAuthorizationWinApplication((GString)ixsOap);
+                CSASBankAuthorizationWinApplication coCsasApp = new CSASBankAuthorizationWinApplication(ixsOap);
 
                 string browserUrl;
                 coProcess.ClientLogic.AuthorizePayBatch(ixsOap, inputPath, debugDir, outputPath, new Uri(coCsasApp.Profile.RedirectUrl), out browserUrl);
@@ -249,7 +249,7 @@ namespace Telvovio.Int.Client
             if (licence == null || (licence = licence.Trim()) == String.Empty)
                 throw new GArgumentException(21000005, "licence");
 
-            if (datumPrihlaseni == null || GCommon.Parse((object)datumPrihlaseni, DateTime.MinValue) == DateTime.MinValue)
+            if (datumPrihlaseni == null || GCommon.Parse(datumPrihlaseni, DateTime.MinValue) == DateTime.MinValue)
                 throw new GArgumentException(21000006, "datumPrihlaseni");
 
             if (profile == null || (profile = profile.Trim()) == String.Empty)
