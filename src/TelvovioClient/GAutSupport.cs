@@ -50,11 +50,11 @@ namespace Telvovio.Int.Client
                 if (ws.ResponseNode != null && ws.ResponseNode.NodeType == System.Xml.XmlNodeType.Element &&
                     ws.ResponseNode.LocalName == "LoginResponse" && ws.ResponseNode.NamespaceURI == "http://tempuri.org/" && ws.ResponseNode.HasChildNodes == true)
                 {
-                    foreach (System.Xml.XmlNode ccrNode in ws.ResponseNode.ChildNodes)
+                    foreach (System.Xml.XmlNode childNode in ws.ResponseNode.ChildNodes)
                     {
-                        if (ccrNode.NodeType == System.Xml.XmlNodeType.Element &&
-                            ccrNode.LocalName == "LoginResult" && ccrNode.NamespaceURI == ws.ResponseNode.NamespaceURI)
-                            return ccrNode.InnerText.NotNullTrimmed();
+                        if (childNode.NodeType == System.Xml.XmlNodeType.Element &&
+                            childNode.LocalName == "LoginResult" && childNode.NamespaceURI == ws.ResponseNode.NamespaceURI)
+                            return childNode.InnerText.NotNullTrimmed();
                     }
                 }
 
